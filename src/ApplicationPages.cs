@@ -1,0 +1,14 @@
+namespace PrivatePhoto
+{
+    public enum ApplicationPages
+    {
+        LockScreen,
+        AddNewAlbum,
+        PrivateAlbumsList,
+        PrivateAlbumContentDisplay,
+        PhoneAlbumList,
+        PhoneAlbumContentDisplay,
+        ApplicationSetting,
+    }
+
+}
