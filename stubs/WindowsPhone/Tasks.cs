@@ -30,7 +30,9 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            Device.Print("[email] To: " + To + "\n[email] Subject: " + Subject + "\n[email] Body: " + Body);
+            Device.Print("[email] To: " + To);
+            Device.Print("[email] Subject: " + Subject);
+            Device.Print("[email] Body: " + Body);
             Device.Post(() => Device.LeaveAndReturn(null));
         }
     }

@@ -17,7 +17,8 @@ namespace System.Windows
         public Application() { Current = this; }
 
         public static Application Current { get; internal set; }
-        public ResourceDictionary Resources { get; } = new ResourceDictionary();
+        // The phone's theme resources stand behind the App's own, as on the phone.
+        public ResourceDictionary Resources { get; } = new ResourceDictionary { Fallback = Theme.Resources };
         public UIElement RootVisual { get; set; }
         public IList ApplicationLifetimeObjects { get; } = new List<object>();
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
@@ -104,9 +105,11 @@ namespace System.Windows
 
     public class ResourceDictionary : Dictionary<object, object>
     {
+        internal ResourceDictionary Fallback;
+
         public new object this[object key]
         {
-            get { return TryGetValue(key, out object value) ? value : null; }
+            get { return TryGetValue(key, out object value) ? value : Fallback?[key]; }
             set { base[key] = value; }
         }
     }

@@ -3,7 +3,7 @@
  * XAML embedded in the app. Elements map to types (the default xmlns to the stand-in's
  * System.Windows namespaces, clr-namespace to that namespace), attributes to properties or, for
  * events, to the component's handler methods; {StaticResource} looks in the page, the App, then
- * the theme; {Binding Path.Sub} is read once from the data context. Layout-only attributes and
+ * the phone's theme; {Binding Path.Sub} is read once from the data context. Layout-only attributes and
  * property elements that have no property here are skipped.
  */
 using System;
@@ -174,7 +174,7 @@ namespace WindowsPhone
             if (text.StartsWith("{StaticResource ", StringComparison.Ordinal))
             {
                 string key = text.Substring(16).TrimEnd('}').Trim();
-                object found = ((scope.Component as FrameworkElement)?.Resources[key]) ?? Application.Current?.Resources[key] ?? Theme.Resources[key];
+                object found = ((scope.Component as FrameworkElement)?.Resources[key]) ?? Application.Current.Resources[key];
                 return found ?? throw new InvalidOperationException("No resource named " + key);
             }
             if (text.StartsWith("{Binding", StringComparison.Ordinal))
