@@ -87,7 +87,7 @@ namespace PhoneHost
             Device.RunUntilIdle();
         }
 
-        public void Tap(string name, int index = 0)
+        void Tap(string name, int index)
         {
             var bar = Page?.ApplicationBar;
             var targets = Visible().OfType<Button>().Where(b => b.Name == name || b.Content as string == name)
@@ -102,7 +102,7 @@ namespace PhoneHost
             else Do(targets[index].Click);
         }
 
-        public void Select(string list, int row)
+        void Select(string list, int row)
         {
             var box = Find<ListBox>(list);
             if (box == null || row < 0 || row >= box.Items.Count) print("refused: no row " + row + " in " + list);
@@ -111,14 +111,14 @@ namespace PhoneHost
         }
 
         // One character at a time, each TextChanged handled before the next.
-        public void Type(string name, string text)
+        void Type(string name, string text)
         {
             var box = Find<TextBox>(name);
             if (box == null) { print("refused: no text box " + name); return; }
             foreach (char c in text) Do(() => box.Text += c);
         }
 
-        public void Key(string name, string key)
+        void Key(string name, string key)
         {
             var box = Find<TextBox>(name);
             if (box == null || !Enum.TryParse(key, out Key pressed)) print("refused: key " + key + " on " + name);

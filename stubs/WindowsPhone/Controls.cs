@@ -156,12 +156,7 @@ namespace System.Windows.Controls
         public event RoutedEventHandler PasswordChanged;
     }
 
-    public class SelectionChangedEventArgs : RoutedEventArgs
-    {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { RemovedItems = removedItems; AddedItems = addedItems; }
-        public IList AddedItems { get; }
-        public IList RemovedItems { get; }
-    }
+    public class SelectionChangedEventArgs : RoutedEventArgs { }
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 
     public sealed class ItemContainerGenerator
@@ -253,12 +248,10 @@ namespace System.Windows.Controls
 
         void SetSelection(List<object> next)
         {
-            var removed = selected.Where(s => !next.Contains(s)).ToList();
-            var added = next.Where(s => !selected.Contains(s)).ToList();
+            if (next.Count == selected.Count && next.All(selected.Contains)) return;
             selected.Clear();
             selected.AddRange(next);
-            if (removed.Count + added.Count > 0)
-                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(removed, added));
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
         }
 
         void Reload()

@@ -102,7 +102,7 @@ namespace System.IO.IsolatedStorage
             return removed;
         }
 
-        public void Save()
+        void Save()
         {
             Directory.CreateDirectory(Device.StoreFolder);
             File.WriteAllText(IsolatedStorageFile.FullPath(FileName), JsonSerializer.Serialize(values));

@@ -17,24 +17,16 @@ namespace System.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs
     {
-        internal NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }
+        internal NavigationEventArgs(object content) { Content = content; }
         public object Content { get; }
-        public Uri Uri { get; }
     }
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
 
-    public class NavigatingCancelEventArgs : CancelEventArgs
-    {
-        internal NavigatingCancelEventArgs(Uri uri) { Uri = uri; }
-        public Uri Uri { get; }
-    }
+    public class NavigatingCancelEventArgs : CancelEventArgs { }
     public delegate void NavigatingCancelEventHandler(object sender, NavigatingCancelEventArgs e);
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        internal NavigationFailedEventArgs(Uri uri, Exception exception) { Uri = uri; Exception = exception; }
-        public Uri Uri { get; }
-        public Exception Exception { get; }
         public bool Handled { get; set; }
     }
     public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
@@ -88,12 +80,12 @@ namespace Microsoft.Phone.Controls
         {
             Device.Post(() =>
             {
-                if (!RaiseNavigating(source)) return;
+                if (!RaiseNavigating()) return;
                 PhoneApplicationPage page;
                 try { page = XamlLoader.CreatePage(source); }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    var failed = new NavigationFailedEventArgs(source, ex);
+                    var failed = new NavigationFailedEventArgs();
                     NavigationFailed?.Invoke(this, failed);
                     if (failed.Handled) return;
                     throw;
@@ -109,34 +101,34 @@ namespace Microsoft.Phone.Controls
             if (!CanGoBack) throw new InvalidOperationException("No entries in the back stack.");
             Device.Post(() =>
             {
-                if (!CanGoBack || !RaiseNavigating(backStack.Peek().Value)) return;
+                if (!CanGoBack || !RaiseNavigating()) return;
                 var entry = backStack.Pop();
                 Show(entry.Key, entry.Value);
             });
         }
 
-        bool RaiseNavigating(Uri uri)
+        bool RaiseNavigating()
         {
-            var args = new NavigatingCancelEventArgs(uri);
+            var args = new NavigatingCancelEventArgs();
             Navigating?.Invoke(this, args);
             return !args.Cancel;
         }
 
         void Show(PhoneApplicationPage page, Uri uri)
         {
-            (Content as PhoneApplicationPage)?.OnNavigatedFrom(new NavigationEventArgs(page, uri));
+            (Content as PhoneApplicationPage)?.OnNavigatedFrom(new NavigationEventArgs(page));
             Content = page;
             current = uri;
             page.Frame = this;
             Device.Print("[navigated] " + uri);
-            page.OnNavigatedTo(new NavigationEventArgs(page, uri));
+            page.OnNavigatedTo(new NavigationEventArgs(page));
             page.RaiseLoaded();
-            Navigated?.Invoke(this, new NavigationEventArgs(page, uri));
+            Navigated?.Invoke(this, new NavigationEventArgs(page));
         }
 
         internal void ReturnToCurrentPage()
         {
-            if (Content is PhoneApplicationPage page) page.OnNavigatedTo(new NavigationEventArgs(page, current));
+            if (Content is PhoneApplicationPage page) page.OnNavigatedTo(new NavigationEventArgs(page));
         }
 
         // The hardware back key: the page may cancel it; with no page to go back to the app ends.

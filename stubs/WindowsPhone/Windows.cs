@@ -168,7 +168,6 @@ namespace System.Windows.Threading
         internal TimeSpan Due;
 
         public TimeSpan Interval { get; set; }
-        public bool IsEnabled => Device.Timers.Contains(this);
         public event EventHandler Tick;
 
         public void Start() => Device.Start(this);
