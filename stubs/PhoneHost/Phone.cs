@@ -127,7 +127,7 @@ namespace PhoneHost
 
         T Find<T>(string name) where T : FrameworkElement => Visible().OfType<T>().FirstOrDefault(e => e.Name == name);
 
-        // The page's tree and the open popups, without collapsed parts.
+        // The page's tree and the open popups (wherever they sit), without collapsed parts.
         IEnumerable<UIElement> Visible()
         {
             var roots = new List<UIElement>();
@@ -138,9 +138,9 @@ namespace PhoneHost
 
         static IEnumerable<UIElement> Walk(UIElement element)
         {
-            if (element.Visibility == Visibility.Collapsed || (element is Popup && !((Popup)element).IsOpen)) yield break;
+            if (element.Visibility == Visibility.Collapsed) yield break;
             yield return element;
-            foreach (var child in element.VisualChildren)
+            foreach (var child in element.VisualChildren.Where(c => !(c is Popup)))
                 foreach (var e in Walk(child)) yield return e;
         }
 
