@@ -41,9 +41,9 @@ namespace PhoneHost
         public bool Closed => Device.Closed;
 
         // Launch: the App's constructor, Launching, then the manifest's start page.
-        public void Launch(Assembly app = null)
+        public void Launch()
         {
-            app = app ?? Assembly.Load("PrivatePhoto");
+            Assembly app = Assembly.Load("PrivatePhoto");
             Device.Reset(store, pictures, nextLine, print);
             print("[launched]");
             Device.Invoke(() =>

@@ -16,7 +16,6 @@ using System.Runtime.ExceptionServices;
 using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
 
@@ -200,7 +199,6 @@ namespace WindowsPhone
             if (type == typeof(string)) return text;
             if (type.IsEnum) return Enum.Parse(type, text);
             if (type == typeof(Uri)) return new Uri(text, UriKind.RelativeOrAbsolute);
-            if (type == typeof(ImageSource)) return new BitmapImage(new Uri(text, UriKind.RelativeOrAbsolute));
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
     }

@@ -47,7 +47,9 @@ namespace PrivatePhoto.Tests
         public void ASecondLaunchUnlocksWithTheStoredPassword()
         {
             using var s = new PhoneSession().Unlocked();
-            Assert.Contains("text PageTitle: 输入密码", LockScreenOf(s));
+            s.Launch();
+            Assert.Contains("text PageTitle: 输入密码", s.Screen);
+            s.Dial(PhoneSession.Password);
             Assert.IsType<AlbumSelectionFromLocalMedia>(s.Phone.Page);
         }
 
@@ -98,14 +100,6 @@ namespace PrivatePhoto.Tests
             using var s = new PhoneSession().Launch();
             s.Run("back");
             Assert.True(s.Phone.Closed);
-        }
-
-        static string LockScreenOf(PhoneSession s)
-        {
-            s.Launch();
-            string screen = s.Screen;
-            s.Dial(PhoneSession.Password);
-            return screen;
         }
     }
 }
