@@ -14,8 +14,6 @@ namespace PrivatePhoto.Tests
             return s;
         }
 
-        static string[] Files(string folder) => Directory.GetFiles(folder).Select(Path.GetFileName).ToArray();
-
         [Fact]
         public void TheViewerStepsThroughThePicturesAndVibratesAtEitherEnd()
         {
@@ -39,11 +37,11 @@ namespace PrivatePhoto.Tests
             using var s = InAlbum(0);
             s.Answers.Enqueue("cancel");
             s.Run("tap 拍照");
-            Assert.Empty(Files(s.Album("Trip")));
+            Assert.Empty(PhoneSession.Files(s.Album("Trip")));
             s.Answers.Enqueue(Path.Combine(s.Pictures, "Holiday", "beach.jpg"));
             s.Run("tap 拍照");
-            Assert.Single(Files(s.Album("Trip")));
-            Assert.Equal(Files(s.Album("Trip")), Files(Path.Combine(s.Album("Trip"), "Thumb")));
+            Assert.Single(PhoneSession.Files(s.Album("Trip")));
+            Assert.Equal(PhoneSession.Files(s.Album("Trip")), PhoneSession.Files(Path.Combine(s.Album("Trip"), "Thumb")));
             Assert.Contains("row 0: image 240x160", s.Screen);
         }
 
@@ -65,8 +63,8 @@ namespace PrivatePhoto.Tests
             Assert.Contains("text PageTitle: 编辑文件", s.Screen);
             Assert.Contains("button btnDelete \"删除\" (disabled)", s.Screen);
             s.Run("select lstBoxPictures 0", "select lstBoxPictures 2", "tap 删除");
-            Assert.Equal(new[] { "2.jpg" }, Files(s.Album("Trip")));
-            Assert.Equal(new[] { "2.jpg" }, Files(Path.Combine(s.Album("Trip"), "Thumb")));
+            Assert.Equal(new[] { "2.jpg" }, PhoneSession.Files(s.Album("Trip")));
+            Assert.Equal(new[] { "2.jpg" }, PhoneSession.Files(Path.Combine(s.Album("Trip"), "Thumb")));
             Assert.Contains("text PageTitle: Trip", s.Screen);
             Assert.Contains("list lstBoxPictures (1 rows)", s.Screen);
         }
@@ -76,7 +74,7 @@ namespace PrivatePhoto.Tests
         {
             using var s = InAlbum(2);
             s.Run("tap 导出", "select lstBoxPictures 1", "tap btnDelete");
-            Assert.Equal(new[] { "2.jpg" }, Files(Path.Combine(s.Pictures, "Saved Pictures")));
+            Assert.Equal(new[] { "2.jpg" }, PhoneSession.Files(Path.Combine(s.Pictures, "Saved Pictures")));
             Assert.Contains("appbar menu 导出", s.Screen);
             Assert.Contains("text PageTitle: Trip", s.Screen);
             Assert.DoesNotContain("popup:", s.Screen);

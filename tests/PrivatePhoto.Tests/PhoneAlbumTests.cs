@@ -26,9 +26,9 @@ namespace PrivatePhoto.Tests
             Assert.Equal(3, s.Screen.Split('\n').Count(l => l.EndsWith("[selected]")));
             s.Run("tap clear", "select lstBoxMediaCollection 0", "select lstBoxMediaCollection 1", "tap save");
             Assert.IsType<AlbumSelectionClass>(s.Phone.Page);
-            string[] saved = Directory.GetFiles(s.Album("Trip")).Select(Path.GetFileName).ToArray();
+            string[] saved = PhoneSession.Files(s.Album("Trip"));
             Assert.Equal(2, saved.Length);
-            Assert.Equal(saved, Directory.GetFiles(Path.Combine(s.Album("Trip"), "Thumb")).Select(Path.GetFileName).ToArray());
+            Assert.Equal(saved, PhoneSession.Files(Path.Combine(s.Album("Trip"), "Thumb")));
             s.Run("back");
             Assert.Contains("row 0: image 160x120", s.Screen);
             Assert.Contains("row 1: image 120x160", s.Screen);

@@ -78,6 +78,8 @@ namespace PrivatePhoto.Tests
             }
         }
 
+        public static string[] Files(string folder) => Directory.GetFiles(folder).Select(Path.GetFileName).ToArray();
+
         public void Dispose() => Directory.Delete(root, true);
     }
 }
