@@ -190,6 +190,7 @@ namespace PrivatePhoto.Pages
                 locAlbPicCollection.Remove(item);
 
             }
+            _nLocMedlstCurIdxCount -= ListSelectedItems.Count;
             IsolatedStorageHelper.DeleteFiles(delFilePathsList);
         }
 

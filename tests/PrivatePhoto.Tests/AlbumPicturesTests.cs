@@ -67,6 +67,9 @@ namespace PrivatePhoto.Tests
             Assert.Equal(new[] { "2.jpg" }, PhoneSession.Files(Path.Combine(s.Album("Trip"), "Thumb")));
             Assert.Contains("text PageTitle: Trip", s.Screen);
             Assert.Contains("list lstBoxPictures (1 rows)", s.Screen);
+            s.Answers.Enqueue(Path.Combine(s.Pictures, "Holiday", "beach.jpg"));
+            s.Run("tap 拍照");
+            Assert.Contains("list lstBoxPictures (2 rows)", s.Screen);
         }
 
         [Fact]
