@@ -23,7 +23,7 @@ namespace PrivatePhoto.Resources
                 bitmap.SetSource(imageStream);
 
 
-                using (IsolatedStorageFileStream fileStream = storage.OpenFile(isoPath, FileMode.OpenOrCreate))
+                using (IsolatedStorageFileStream fileStream = storage.OpenFile(isoPath, FileMode.Create))
                 {
                     if (bitmap != null && fileStream != null)
                     {
@@ -39,7 +39,7 @@ namespace PrivatePhoto.Resources
         {
             using (IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (IsolatedStorageFileStream fileStream = storage.OpenFile(isoPath, FileMode.OpenOrCreate))
+                using (IsolatedStorageFileStream fileStream = storage.OpenFile(isoPath, FileMode.Create))
                 {
                     if (bmp != null && fileStream != null)
                     {
@@ -62,7 +62,7 @@ namespace PrivatePhoto.Resources
             BitmapImage b = null;
             using (IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (IsolatedStorageFileStream fileStream = storage.OpenFile(isoPath, FileMode.OpenOrCreate))
+                using (IsolatedStorageFileStream fileStream = storage.OpenFile(isoPath, FileMode.Open))
                 {
                     if (fileStream != null)
                     {
