@@ -99,15 +99,14 @@ namespace PrivatePhoto
                     var names = strFileStore.GetFileNames(((App)Application.Current).PrivateAlbumRoot + "/" + sVat + "/*");
                     if (nCount >= 0)
                     {
-                        // ThumbPath is built from the loop position, not from the album's own
-                        // files: if the second directory is "Trip", it gets root/Trip/2.jpg. Path
-                        // goes through the LocalMediaAlbum setter, which turns "Trip" into
-                        // "LocalMediaLibrary/Trip/".
+                        // ThumbPath names the album's first file, e.g. root/Trip/1.jpg, or only the
+                        // folder when the album is empty. Path goes through the LocalMediaAlbum
+                        // setter, which turns "Trip" into "LocalMediaLibrary/Trip/".
                         localMediaObCollection.Add(new LocalMediaAlbum()
                         {
                             Name = sVar,
                             Path = sVat,
-                            ThumbPath = ((App)Application.Current).PrivateAlbumRoot + "/" + sVat + "/" + (i + 1) + ".jpg",
+                            ThumbPath = ((App)Application.Current).PrivateAlbumRoot + "/" + sVat + "/" + names.FirstOrDefault(),
                             Count = nCount
                         });
                     }
@@ -230,9 +229,12 @@ namespace PrivatePhoto
                 for (int i = 0; i < lstBoxLocalGallary.Items.Count; i++)
                 {
                     // Styles are set on each generated ListBoxItem container rather than on the
-                    // list. ApplyTemplate builds the new template at once so the delete button
-                    // exists before its handler is wired.
+                    // list; an item scrolled out of view has no container and is skipped.
+                    // ApplyTemplate builds the new template at once so the delete button exists
+                    // before its handler is wired.
                     ListBoxItem lbi = (ListBoxItem)this.lstBoxLocalGallary.ItemContainerGenerator.ContainerFromIndex(i);
+                    if (lbi == null)
+                        continue;
                     lbi.Style = lbddt;
                     lbi.ApplyTemplate();
                     if (sStyle == "EditDisplayAlbumListboxItemStyle_Button")

@@ -59,9 +59,12 @@ namespace PrivatePhoto
         private void ResetApplicationSettings()
         {
             IsolatedStorageFile issiStoreFile = IsolatedStorageFile.GetUserStoreForApplication();
-            // Removes the app's entire isolated store, albums included. The password key is then
-            // also removed through the settings object before moving to the lock screen.
+            // Removes the app's entire isolated store, albums included, and clears the cached
+            // settings so none are saved back. The password key is then also removed through the
+            // settings object before moving to the lock screen.
             issiStoreFile.Remove();
+            issiStoreFile.Dispose();
+            IsolatedStorageSettings.ApplicationSettings.Clear();
 
             RemovePassword();
             MessageBox.Show("应用程序已重设. 输入新密码以继续。");

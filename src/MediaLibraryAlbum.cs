@@ -1,3 +1,4 @@
+using System.IO;
 using Microsoft.Xna.Framework.Media;
 using System.Windows.Media.Imaging;
 
@@ -19,7 +20,8 @@ namespace PrivatePhoto
                 if (album.Pictures.Count > 0)
                 {
                     BitmapImage bitMap = new BitmapImage();
-                    bitMap.SetSource(album.Pictures[0].GetThumbnail());
+                    using (Stream thumb = album.Pictures[0].GetThumbnail())
+                        bitMap.SetSource(thumb);
                     return bitMap;
                 }
                 else

@@ -67,7 +67,7 @@ namespace PrivatePhoto
         {
             using (IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (IsolatedStorageFileStream fileStream = storage.OpenFile(this.ImagePath, FileMode.OpenOrCreate))
+                using (IsolatedStorageFileStream fileStream = storage.OpenFile(this.ImagePath, FileMode.Open))
                 {
                     WriteableBitmap b= PictureDecoder.DecodeJpeg(fileStream);
                     fileStream.Close();

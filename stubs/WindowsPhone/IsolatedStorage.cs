@@ -102,7 +102,13 @@ namespace System.IO.IsolatedStorage
             return removed;
         }
 
-        void Save()
+        public void Clear()
+        {
+            values.Clear();
+            Save();
+        }
+
+        public void Save()
         {
             Directory.CreateDirectory(Device.StoreFolder);
             File.WriteAllText(IsolatedStorageFile.FullPath(FileName), JsonSerializer.Serialize(values));
