@@ -20,7 +20,7 @@ namespace PrivatePhoto.Pages
         public AddNewAlbumPage()
         {
             InitializeComponent();
-            invalidChars = System.IO.Path.GetInvalidPathChars();
+            invalidChars = System.IO.Path.GetInvalidFileNameChars();
             this.Loaded+=AddNewAlbumPage_Loaded;
             txtBoxAlbName.TextChanged += new TextChangedEventHandler(txtBoxAlbName_TextChanged);
             txtBoxAlbName.AcceptsReturn = false;
@@ -74,7 +74,7 @@ namespace PrivatePhoto.Pages
         {
             if (txtBoxAlbName.Text.IndexOfAny(invalidChars) > -1)
             {
-                txtBoxAlbName.Text = txtBoxAlbName.Text.Substring(0, txtBoxAlbName.Text.Length - 1);
+                txtBoxAlbName.Text = txtBoxAlbName.Text.Remove(txtBoxAlbName.Text.IndexOfAny(invalidChars), 1);
                 txtBoxAlbName.SelectionStart = txtBoxAlbName.Text.Length;
             }
 
@@ -95,7 +95,10 @@ namespace PrivatePhoto.Pages
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            this.GoToPage(ApplicationPages.PrivateAlbumsList);
+            if (this.NavigationService.CanGoBack)
+                this.NavigationService.GoBack();
+            else
+                this.GoToPage(ApplicationPages.PrivateAlbumsList);
         }
 
         private void btnDone_Click(object sender, RoutedEventArgs e)

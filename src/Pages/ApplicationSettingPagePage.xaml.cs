@@ -85,6 +85,8 @@ namespace PrivatePhoto
             //to delete the files and to reset application settings other than PIN
             IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication();
             file.Remove();
+            file.Dispose();
+            IsolatedStorageSettings.ApplicationSettings.Clear();
 
             RemovePassword();
             MessageBox.Show("程序已重置. 输入新密码以继续");

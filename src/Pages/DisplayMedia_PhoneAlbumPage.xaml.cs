@@ -142,7 +142,8 @@ namespace PrivatePhoto
                 PhoneAlbumFileData p = new PhoneAlbumFileData();
                 p.Picture = _albMediaCollection[_nMedlstCurIdxCount++];
 
-                p.Thumb = GetImageFromStream(p.Picture.GetThumbnail());
+                using (Stream thumb = p.Picture.GetThumbnail())
+                    p.Thumb = GetImageFromStream(thumb);
                 lstMedSource.Add(p);
                 return;
             }

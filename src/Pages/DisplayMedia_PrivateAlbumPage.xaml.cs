@@ -104,6 +104,8 @@ namespace PrivatePhoto.Pages
             sFiles = IsolatedStorageHelper.GetFileNames(path + "*.*");
 
             _nFileCount = sFiles.Length;
+            _nLocMedlstCurIdxCount = 0;
+            locAlbPicCollection.Clear();
             dispatcherTimer = new DispatcherTimer();
             dispatcherTimer.Tick += dispatcherTimer_Tick;
             dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 0);
@@ -160,6 +162,8 @@ namespace PrivatePhoto.Pages
                 for (int i = 0; i < lstBoxPictures.Items.Count; i++)
                 {
                     lbi = (ListBoxItem)lstBoxPictures.ItemContainerGenerator.ContainerFromIndex(i);
+                    if (lbi == null)
+                        continue;
                     lbi.Style = style;
                 }
 
@@ -190,7 +194,6 @@ namespace PrivatePhoto.Pages
                 locAlbPicCollection.Remove(item);
 
             }
-            _nLocMedlstCurIdxCount -= ListSelectedItems.Count;
             IsolatedStorageHelper.DeleteFiles(delFilePathsList);
         }
 
@@ -307,6 +310,7 @@ namespace PrivatePhoto.Pages
             if (IsExportSelected)
             {
                 btnDelete.Content = "删除";
+                IsExportSelected = false;
             }
             grdSubAppBar.Visibility = Visibility.Collapsed;
             PageTitle.Text = sPageTitle;
@@ -483,8 +487,8 @@ namespace PrivatePhoto.Pages
 
                 using (var stream = store.OpenFile(data.ImagePath, FileMode.Open))
                 {
-                    var media = new Microsoft.Xna.Framework.Media.MediaLibrary();
-                    media.SavePicture(data.Name, stream);
+                    using (var media = new Microsoft.Xna.Framework.Media.MediaLibrary())
+                        media.SavePicture(data.Name, stream);
 
                 }
             }

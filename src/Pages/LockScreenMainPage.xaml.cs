@@ -44,7 +44,8 @@ namespace PrivatePhoto
 
         protected override void OnBackKeyPress(CancelEventArgs e)
         {
-            throw new Exception();
+            while (NavigationService.CanGoBack)
+                NavigationService.RemoveBackEntry();
         }
 
         private void LockScreenMain_Loaded(object sender, RoutedEventArgs e)
@@ -67,6 +68,7 @@ namespace PrivatePhoto
         {
             IsolatedStorageSettings settings = IsolatedStorageSettings.ApplicationSettings;
             settings["password"] = _password;
+            settings.Save();
         }
 
         void CheckSettings()

@@ -114,7 +114,7 @@ namespace Microsoft.Xna.Framework.Media
         public static IList<MediaSource> GetAvailableMediaSources() => new[] { new MediaSource() };
     }
 
-    public sealed class MediaLibrary
+    public sealed class MediaLibrary : IDisposable
     {
         public MediaLibrary() { }
         public MediaLibrary(MediaSource mediaSource) { }
@@ -130,6 +130,8 @@ namespace Microsoft.Xna.Framework.Media
             Device.Print("[pictures] saved Saved Pictures/" + name);
             return new Picture(Path.Combine(folder, name));
         }
+
+        public void Dispose() { }
     }
 
     public sealed class PictureAlbum

@@ -31,6 +31,12 @@ namespace System.Windows.Navigation
     }
     public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
 
+    // One page in the back stack, as RemoveBackEntry hands it back.
+    public sealed class JournalEntry
+    {
+        internal JournalEntry() { }
+    }
+
     public sealed class NavigationService
     {
         readonly Microsoft.Phone.Controls.PhoneApplicationFrame frame;
@@ -39,6 +45,7 @@ namespace System.Windows.Navigation
         public bool CanGoBack => frame.CanGoBack;
         public bool Navigate(Uri source) => frame.Navigate(source);
         public void GoBack() => frame.GoBack();
+        public JournalEntry RemoveBackEntry() => frame.RemoveBackEntry();
 
         public event NavigatingCancelEventHandler Navigating
         {
@@ -75,6 +82,13 @@ namespace Microsoft.Phone.Controls
         public event NavigationFailedEventHandler NavigationFailed;
 
         public bool CanGoBack => backStack.Count > 0;
+
+        internal JournalEntry RemoveBackEntry()
+        {
+            if (!CanGoBack) return null;
+            backStack.Pop();
+            return new JournalEntry();
+        }
 
         public bool Navigate(Uri source)
         {

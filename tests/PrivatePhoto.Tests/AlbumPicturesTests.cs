@@ -46,6 +46,20 @@ namespace PrivatePhoto.Tests
         }
 
         [Fact]
+        public void APhotoIsShownAlsoWhereItsNameSortsBeforeTheShownPictures()
+        {
+            using var s = new PhoneSession();
+            s.AddAlbum("Trip", 0);
+            foreach (string folder in new[] { s.Album("Trip"), Path.Combine(s.Album("Trip"), "Thumb") })
+                File.Copy(Path.Combine(s.Pictures, "Camera Roll", "WP_0001.jpg"), Path.Combine(folder, "WP_0001.jpg"));
+            s.Unlocked().Run("select lstBoxLocalGallary 0");
+            s.Answers.Enqueue(Path.Combine(s.Pictures, "Holiday", "beach.jpg"));
+            s.Run("tap 拍照");
+            Assert.Contains("row 0: image 240x160", s.Screen);
+            Assert.Contains("row 1: image 160x120", s.Screen);
+        }
+
+        [Fact]
         public void TheTrialOffersTheStoreInsteadOfTheCameraAtNinePictures()
         {
             using var s = InAlbum(9);
@@ -59,7 +73,7 @@ namespace PrivatePhoto.Tests
         public void EditModeDeletesTheSelectedPicturesAndThumbnails()
         {
             using var s = InAlbum(3);
-            s.Run("tap 编辑");
+            s.Run("tap 导出", "tap 取消", "tap 编辑");
             Assert.Contains("text PageTitle: 编辑文件", s.Screen);
             Assert.Contains("button btnDelete \"删除\" (disabled)", s.Screen);
             s.Run("select lstBoxPictures 0", "select lstBoxPictures 2", "tap 删除");

@@ -100,6 +100,7 @@ namespace PrivatePhoto.Tests
             using var s = new PhoneSession().Launch();
             s.Run("back");
             Assert.True(s.Phone.Closed);
+            Assert.Contains("[app closed] back key on the first page", s.Log);
         }
     }
 }
