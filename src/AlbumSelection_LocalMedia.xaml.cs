@@ -91,12 +91,11 @@ namespace PrivatePhoto
                 strArray = strFileStore.GetDirectoryNames(((App)Application.Current).PrivateAlbumRoot + "/*");
                 for (int i = 0; i < strArray.Count(); i++)
                 {
-                    string sVar = strArray[i];
-                    string sVat = strArray[i];
+                    string sAlbumName = strArray[i];
                     // Count is the number of files directly in the album directory; subdirectories
                     // are not counted.
-                    int nCount = strFileStore.GetFileNames(((App)Application.Current).PrivateAlbumRoot + "/" + sVat + "/*").Count();
-                    var names = strFileStore.GetFileNames(((App)Application.Current).PrivateAlbumRoot + "/" + sVat + "/*");
+                    int nCount = strFileStore.GetFileNames(((App)Application.Current).PrivateAlbumRoot + "/" + sAlbumName + "/*").Count();
+                    var names = strFileStore.GetFileNames(((App)Application.Current).PrivateAlbumRoot + "/" + sAlbumName + "/*");
                     if (nCount >= 0)
                     {
                         // ThumbPath names the album's first file, e.g. root/Trip/1.jpg, or only the
@@ -104,9 +103,9 @@ namespace PrivatePhoto
                         // setter, which turns "Trip" into "LocalMediaLibrary/Trip/".
                         localMediaObCollection.Add(new LocalMediaAlbum()
                         {
-                            Name = sVar,
-                            Path = sVat,
-                            ThumbPath = ((App)Application.Current).PrivateAlbumRoot + "/" + sVat + "/" + names.FirstOrDefault(),
+                            Name = sAlbumName,
+                            Path = sAlbumName,
+                            ThumbPath = ((App)Application.Current).PrivateAlbumRoot + "/" + sAlbumName + "/" + names.FirstOrDefault(),
                             Count = nCount
                         });
                     }
@@ -222,9 +221,9 @@ namespace PrivatePhoto
         {
             // The style is looked up by key in application resources; an unknown key leaves every
             // item as it is.
-            Style lbddt = Application.Current.Resources[sStyle] as Style;
+            Style style = Application.Current.Resources[sStyle] as Style;
 
-            if (lbddt != null)
+            if (style != null)
             {
                 for (int i = 0; i < lstBoxLocalGallary.Items.Count; i++)
                 {
@@ -235,7 +234,7 @@ namespace PrivatePhoto
                     ListBoxItem lbi = (ListBoxItem)this.lstBoxLocalGallary.ItemContainerGenerator.ContainerFromIndex(i);
                     if (lbi == null)
                         continue;
-                    lbi.Style = lbddt;
+                    lbi.Style = style;
                     lbi.ApplyTemplate();
                     if (sStyle == "EditDisplayAlbumListboxItemStyle_Button")
                         AddEventsToTemplatedChild(lbi);
@@ -359,8 +358,8 @@ namespace PrivatePhoto
             // is what identifies the album to remove, and the upper-casing only affects the
             // confirmation text.
             Button btn = sender as Button;
-            Grid stk = btn.Parent as Grid;
-            TextBlock txtAlbm = stk.FindName("txtBlkLocAlbumName") as TextBlock;
+            Grid grd = btn.Parent as Grid;
+            TextBlock txtAlbm = grd.FindName("txtBlkLocAlbumName") as TextBlock;
             MessageBoxResult resOfMsgBox = MessageBox.Show("Album: '" + txtAlbm.Text.ToUpper() + "'", "Confirm Delete", MessageBoxButton.OKCancel);
             if (resOfMsgBox == MessageBoxResult.OK)
             {

@@ -192,10 +192,10 @@ namespace PrivatePhoto
         {
             string sFileName = string.Format("{0}_{1}_{2}.jpg", sTodayDate, DateTime.Now.TimeOfDay.TotalMilliseconds, nFileCountForTodayDate++);
             string sPath = string.Format("{0}{1}", sLibPath, sFileName);
-            string sThumbPath = string.Format("{0}{1}", this.sThumbPath, sFileName);
+            string sThumbFilePath = string.Format("{0}{1}", sThumbPath, sFileName);
 
             IsolatedStorageHelper.SaveBitmap(lstMedSource[idx].Image, sPath, 100);
-            IsolatedStorageHelper.SaveBitmap(lstMedSource[idx].Thumb, sThumbPath, 100);
+            IsolatedStorageHelper.SaveBitmap(lstMedSource[idx].Thumb, sThumbFilePath, 100);
         }
 
         private List<int> GetSelectedIndex()
@@ -272,7 +272,7 @@ namespace PrivatePhoto
             popup = new Popup();
 
             var fFontSize = (double)Application.Current.Resources["PhoneFontSizeSmall"];
-            var fBorder = (Brush)Application.Current.Resources["PhoneForegroundBrush"];
+            var foregroundBrush = (Brush)Application.Current.Resources["PhoneForegroundBrush"];
 
             StackPanel sp = new StackPanel();
             sp.Orientation = Orientation.Vertical;
@@ -283,7 +283,7 @@ namespace PrivatePhoto
             {
                 Text = string.Format("保存中... 0/" + n.ToString()),
                 FontSize = fFontSize,
-                Foreground = fBorder,
+                Foreground = foregroundBrush,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Center,
                 VerticalAlignment = System.Windows.VerticalAlignment.Center
             };            

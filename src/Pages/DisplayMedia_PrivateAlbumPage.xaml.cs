@@ -136,11 +136,11 @@ namespace PrivatePhoto.Pages
                 if (libraryFile.DirectoryExists(path))
                 {
 
-                    string[] reminderFileNames = libraryFile.GetFileNames(path + "*");
+                    string[] fileNames = libraryFile.GetFileNames(path + "*");
 
-                    for (int i = 0; i < reminderFileNames.Count(); i++)
+                    for (int i = 0; i < fileNames.Count(); i++)
                     {
-                        images.Add(IsolatedStorageHelper.GetBitmapImage(path + reminderFileNames[i]));
+                        images.Add(IsolatedStorageHelper.GetBitmapImage(path + fileNames[i]));
                     }
                 }
                 else

@@ -305,11 +305,11 @@ namespace PrivatePhoto
         private void ResetApplicationSettings()
         {
 
-            using (IsolatedStorageFile settings = IsolatedStorageFile.GetUserStoreForApplication())
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 try
                 {
-                    settings.Remove();
+                    store.Remove();
                     RemovePassword();
                     MessageBox.Show("应用程序以重置，请输入新密码以继续");
                     ResetThisPage();
