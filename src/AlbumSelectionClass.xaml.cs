@@ -71,7 +71,6 @@ namespace PrivatePhoto
         private ObservableCollection<MediaLibraryAlbum> GetAlbumsList()
         {
             ObservableCollection<MediaLibraryAlbum> lib = new ObservableCollection<MediaLibraryAlbum>();
-            PictureAlbum pictAlbum;
             MediaLibraryAlbum MedLibAlbum;
 
             foreach (MediaSource mediaSource in MediaSource.GetAvailableMediaSources())
@@ -82,9 +81,8 @@ namespace PrivatePhoto
                     allAlbums = medLib.RootPictureAlbum.Albums;
 
 
-                    foreach (var tmp in allAlbums)
+                    foreach (PictureAlbum pictAlbum in allAlbums)
                     {
-                        pictAlbum = tmp;
                         MedLibAlbum = new MediaLibraryAlbum();
                         MedLibAlbum.PicAlbum = pictAlbum;
                         lib.Add(MedLibAlbum);

@@ -244,8 +244,8 @@ namespace PrivatePhoto
             else
             {
                 SaveImage(lstSelectedIdx[nSaveCurrentCounter++]);
-                currentSavedProgress.Text = string.Format("保存中... "
-                    + nSaveCurrentCounter + @"/" + lstSelectedIdx.Count.ToString());
+                currentSavedProgress.Text = "保存中... "
+                    + nSaveCurrentCounter + @"/" + lstSelectedIdx.Count.ToString();
             }
         }
 
@@ -281,7 +281,7 @@ namespace PrivatePhoto
 
             currentSavedProgress = new TextBlock
             {
-                Text = string.Format("保存中... 0/" + n.ToString()),
+                Text = "保存中... 0/" + n.ToString(),
                 FontSize = fFontSize,
                 Foreground = foregroundBrush,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Center,

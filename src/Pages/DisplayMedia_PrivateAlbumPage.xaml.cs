@@ -509,7 +509,7 @@ namespace PrivatePhoto.Pages
             if (nExportSelectedImageIdx < lstBoxPictures.SelectedItems.Count)
             {
                 SaveImage(lstBoxPictures.SelectedItems[nExportSelectedImageIdx++] as PrivateAlbumImageData);
-                currentSavedProgress.Text = string.Format("保存中... " + nExportSelectedImageIdx + "/" + lstBoxPictures.SelectedItems.Count);
+                currentSavedProgress.Text = "保存中... " + nExportSelectedImageIdx + "/" + lstBoxPictures.SelectedItems.Count;
             }
             else
             {
@@ -543,7 +543,7 @@ namespace PrivatePhoto.Pages
         {
             if (popup != null)
             {
-                currentSavedProgress.Text = string.Format("Saving... 0/" + n);
+                currentSavedProgress.Text = "Saving... 0/" + n;
                 return;
             }
             popup = new Popup();
@@ -560,7 +560,7 @@ namespace PrivatePhoto.Pages
             };
             layout.Children.Add(currentSavedProgress = new TextBlock()
             {
-                Text = string.Format("保存中... 0/" + n),
+                Text = "保存中... 0/" + n,
                 FontSize = shortSize,
                 Foreground = brush,
                 HorizontalAlignment = HorizontalAlignment.Center,
@@ -631,18 +631,15 @@ namespace PrivatePhoto.Pages
         private void GetNewImageFilePath(out string sImageFilePath, out string sThumbFilePath)
         {
             int nTodayTotalFileCount = 0;
-            string curLibPath = sCurrentLibraryPath;
-            string curLibThumbPath = curLibPath + "Thumb" + "/";
+            string curLibThumbPath = sCurrentLibraryPath + "Thumb" + "/";
 
             string sTodayDate = DateTime.Now.ToShortDateString().Replace('/', '_');
 
             GetFileCountForTodayDate(sCurrentLibraryPath, sTodayDate, out nTodayTotalFileCount);
 
-            int nTodayFileIdx = nTodayTotalFileCount;
+            string sFileName = string.Format("{0}_{1}_{2}.jpg", sTodayDate, DateTime.Now.TimeOfDay.TotalMilliseconds.ToString(), nTodayTotalFileCount);
 
-            string sFileName = string.Format("{0}_{1}_{2}.jpg", DateTime.Now.ToShortDateString().Replace('/', '_'), DateTime.Now.TimeOfDay.TotalMilliseconds.ToString(), nTodayFileIdx++);
-
-            sImageFilePath = string.Format("{0}{1}", curLibPath, sFileName);
+            sImageFilePath = string.Format("{0}{1}", sCurrentLibraryPath, sFileName);
             sThumbFilePath = string.Format("{0}{1}", curLibThumbPath, sFileName);
         }
 

@@ -117,7 +117,6 @@ namespace PrivatePhoto
                 _confirmPassword = passBox.Password;
                 passBox.Password = "";
                 passCount = 0;
-                VerifyPasswords();
                 if (VerifyPasswords())
                 {
                     SaveSettings();

@@ -84,7 +84,6 @@ namespace PrivatePhoto.Resources
         {
             using (IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                string LibPath = (Application.Current as App).PrivateAlbumRoot + @"\" + path;
                 try
                 {
                     if (!storage.DirectoryExists(path))
